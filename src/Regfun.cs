@@ -90,8 +90,7 @@ namespace WeltaVex
 		/// </summary>
 		public void DoReg()
 		{
-			// Each entry is handed to doAutoCAD, which in install and repair modes drops the last
-			// segment before enumerating subkeys.
+			// Each entry is handed to doAutoCAD, which enumerates its product subkeys as given.
 			string[] regKeyACAD = new string[]
 			{
 				"SOFTWARE\\Autodesk\\AutoCAD LT\\R20",
@@ -235,13 +234,13 @@ namespace WeltaVex
 		}
 
 		/// <summary>
-		/// In install and repair modes the last path segment is removed, so "SOFTWARE\X\Y\R24"
-		/// becomes "SOFTWARE\X\Y" and the method enumerates that key's children. In uninstall mode
-		/// the key is enumerated as given.
+		/// In repair mode the key is the product key itself, so its last path segment is removed:
+		/// "SOFTWARE\X\Y\R24\P" becomes "SOFTWARE\X\Y\R24" and the method enumerates that key's
+		/// children. In install and uninstall modes the release key is enumerated as given.
 		/// </summary>
 		public void doAutoCAD(string curKey)
 		{
-			if (Vars.IsRepairMode == InstallMode.Install || Vars.IsRepairMode == InstallMode.Repair)
+			if (Vars.IsRepairMode == InstallMode.Repair)
 			{
 				curKey = curKey.Replace("\\" + curKey.Split(new char[]
 				{

@@ -71,24 +71,28 @@ namespace WeltaVex.Tests
         /// </summary>
         private string[] Run(string arguments = "")
         {
-            int starts = File.Exists(Path.Combine(acad, "acadlt.log")) ? ReadStarts().Length : 0;
+            int starts = ReadStarts().Length;
             using (Process p = Start(arguments))
             {
                 Assert.True(p.WaitForExit(60000), "the launcher did not end");
             }
-            for (int i = 0; i < 200 && (!File.Exists(Path.Combine(acad, "acadlt.log")) || ReadStarts().Length <= starts
-                || !ReadStarts().Last().Contains("-insert HDLine")); i++)
+            string[] all = ReadStarts();
+            for (int i = 0; i < 200 && (all.Length <= starts || !all.Last().Contains("-insert HDLine")); i++)
             {
                 Thread.Sleep(100);
+                all = ReadStarts();
             }
-            string[] all = ReadStarts();
             Assert.Equal(starts + 1, all.Length);
             return all.Last().TrimEnd('\n').Split('\n');
         }
 
+        /// <summary>
+        /// The stand-in's log split into its starts; none while it has not written one.
+        /// </summary>
         private string[] ReadStarts()
         {
-            return File.ReadAllText(Path.Combine(acad, "acadlt.log")).Split(new[] { "args:" }, StringSplitOptions.RemoveEmptyEntries);
+            string log = Path.Combine(acad, "acadlt.log");
+            return File.Exists(log) ? File.ReadAllText(log).Split(new[] { "args:" }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
         }
 
         private string[] ReadLines(string name)

@@ -243,6 +243,10 @@ namespace WeltaVex
             {
                 return null;
             }
+            finally
+            {
+                registry.Close();
+            }
         }
 
     }

@@ -28,6 +28,7 @@ namespace WeltaVex
 				{
 					result = null;
 				}
+				registryKey.Close();
 			}
 			return result;
 		}
@@ -53,6 +54,7 @@ namespace WeltaVex
 				{
 					result = null;
 				}
+				registryKey.Close();
 			}
 			return result;
 		}
@@ -120,6 +122,7 @@ namespace WeltaVex
 				catch
 				{
 				}
+				registryKey.Close();
 			}
 		}
 	}

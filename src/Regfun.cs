@@ -190,19 +190,19 @@ namespace WeltaVex
 		{
 			string text = RFunct.ReadValue(Registry.CurrentUser, keyName, "RoamableRootFolder");
 			string destFilename;
-			// Keys containing "LT" with R15 through R18 get the LT .cuix name, other LT keys the
-			// LT .cui name. Non-LT keys with R18.0, R18.1, R18.2 or R19.0 get the .cuix name, all
-			// others the .cui name. For example, "...\R18.1\..." with "LT" gives the LT .cuix
+			// Keys containing "LT" with R15 through R18 get the LT .cui name, other LT keys the
+			// LT .cuix name. Non-LT keys with R18.0, R18.1, R18.2 or R19.0 get the .cuix name, all
+			// others the .cui name. For example, "...\R24\..." with "LT" gives the LT .cuix
 			// name.
 			if (keyName.Contains("LT"))
 			{
 				if (keyName.Contains("R15") || keyName.Contains("R16") || keyName.Contains("R17") || keyName.Contains("R18"))
 				{
-					destFilename = "acadlt.cuix";
+					destFilename = "acadlt.cui";
 				}
 				else
 				{
-					destFilename = "acadlt.cui";
+					destFilename = "acadlt.cuix";
 				}
 			}
 			else if (keyName.Contains("R18.0") || keyName.Contains("R18.1") || keyName.Contains("R18.2") || keyName.Contains("R19.0"))
@@ -522,7 +522,7 @@ namespace WeltaVex
 							{
 								text6 = text6.Substring(1);
 							}
-							RFunct.WriteValue(Registry.CurrentUser, subKey2, text4, text6);
+							RFunct.WriteValue(Registry.Users, subKey2, text4, text6);
 							LogBL.WriteLog(string.Concat(new object[]
 							{
 								"doAllprofilesLocalUsers writing registry ",

@@ -59,7 +59,7 @@ namespace WeltaVex.Tests
         private void WriteMenu(string folder, string text)
         {
             Directory.CreateDirectory(Path.Combine(location, "UserDataCache", folder));
-            File.WriteAllText(Path.Combine(location, "UserDataCache", folder, "acadlt.cui"), text);
+            File.WriteAllText(Path.Combine(location, "UserDataCache", folder, "acadlt.cuix"), text);
         }
 
         [Fact]
@@ -74,7 +74,7 @@ namespace WeltaVex.Tests
             new Regfun().doInstall(location, key);
 
             string support = Vars.pslpath + ";C:\\Acad\\Support;%USERPROFILE%\\appdata\\roaming\\Acad";
-            Assert.Equal("menu", File.ReadAllText(roam + "Support/acadlt.cui"));
+            Assert.Equal("menu", File.ReadAllText(roam + "Support/acadlt.cuix"));
             Assert.Equal("VVSDLT POP16", Read(key + "\\Profiles\\Default\\Menus", "Pop6"));
             Assert.Equal(support, Read(key + "\\Profiles\\Default\\General", "Support"));
             Assert.Contains("General Support " + support, File.ReadAllText(Path.Combine(Vars.pslpath, "InstallLog.txt")));
@@ -89,7 +89,7 @@ namespace WeltaVex.Tests
 
             new Regfun().doInstall(location, key);
 
-            Assert.Equal("uk", File.ReadAllText(roam + "Support/acadlt.cui"));
+            Assert.Equal("uk", File.ReadAllText(roam + "Support/acadlt.cuix"));
         }
 
         [Fact]
@@ -148,7 +148,7 @@ namespace WeltaVex.Tests
             new Regfun().doUnInstall(location, key);
 
             Assert.Equal("ACADLT pop6", Read(key + "\\Profiles\\Default\\Menus", "Pop6"));
-            Assert.False(File.Exists(roam + "Support/acadlt.cui"));
+            Assert.False(File.Exists(roam + "Support/acadlt.cuix"));
         }
 
         private string[][] Found()

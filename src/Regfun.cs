@@ -56,8 +56,7 @@ namespace WeltaVex
 		public const string SE_BACKUP_NAME = "SeBackupPrivilege";
 
 		/// <summary>
-		/// Predefined root handle given to RegLoadKey and RegUnLoadKey; doAllprofiles passes the
-		/// same value as a literal.
+		/// Predefined root handle given to RegLoadKey and RegUnLoadKey.
 		/// </summary>
 		public const uint HKEY_USERS = 2147483651;
 
@@ -394,12 +393,12 @@ namespace WeltaVex
 						// user's name and dropping "Desktop". For example, "C:\Users\me\Desktop"
 						// with user "bob" gives "C:\Users\bob\ntuser.dat", mounted under the
 						// subkey "bob".
-						Regfun.RegLoadKey(2147483651u, text, Environment.GetFolderPath(Environment.SpecialFolder.Desktop).Replace(Environment.UserName, text).Replace("Desktop", "") + "ntuser.dat");
+						Regfun.RegLoadKey(Regfun.HKEY_USERS, text, Environment.GetFolderPath(Environment.SpecialFolder.Desktop).Replace(Environment.UserName, text).Replace("Desktop", "") + "ntuser.dat");
 					}
 					catch (Exception ex)
 					{
 						MessageBox.Show(ex.Message, Vars.brandcaption, MessageBoxButtons.OK);
-						Regfun.RegUnLoadKey(2147483651u, text);
+						Regfun.RegUnLoadKey(Regfun.HKEY_USERS, text);
 					}
 					string[] array = RFunct.ReadSubKeys(Registry.Users, string.Concat(new string[]
 					{
@@ -429,7 +428,7 @@ namespace WeltaVex
 						}
 					}
 					// Unmounts the hive after its profiles are processed so the file is released.
-					Regfun.RegUnLoadKey(2147483651u, text);
+					Regfun.RegUnLoadKey(Regfun.HKEY_USERS, text);
 				}
 			}
 		}

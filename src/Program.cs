@@ -84,7 +84,7 @@ namespace WeltaVex
                 // instead of Installlog_AccessChk.txt.
                 Vars.pslpath = Application.StartupPath;
                 Regfun _regfun = new Regfun();
-                Vars.IsRepairMode = InstallMode.Install;
+                Vars.Mode = InstallMode.Install;
                 _regfun.doInstall(autocadpath, rn);
 
                 // ReadValue returns null when the key or value is missing, which counts as the

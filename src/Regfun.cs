@@ -102,7 +102,7 @@ namespace WeltaVex
 				"SOFTWARE\\Autodesk\\AutoCAD LT\\R27"
 			};
 			string[] regKey3P;
-			if (Vars.IsRepairMode == InstallMode.Repair)
+			if (Vars.Mode == InstallMode.Repair)
 			{
 				// The repair file lives at Vars.RepairPath with Vars.brandfilename and the ".in"
 				// extension; each line carries '$'-separated fields.
@@ -222,7 +222,7 @@ namespace WeltaVex
 		}
 
 		/// <summary>
-		/// Copies nothing; the profile methods check Vars.IsRepairMode and write the uninstall menu
+		/// Copies nothing; the profile methods check Vars.Mode and write the uninstall menu
 		/// value instead of the add-on one.
 		/// </summary>
 		public void doUnInstall(string location, string keyName)
@@ -239,7 +239,7 @@ namespace WeltaVex
 		/// </summary>
 		public void doAutoCAD(string curKey)
 		{
-			if (Vars.IsRepairMode == InstallMode.Repair)
+			if (Vars.Mode == InstallMode.Repair)
 			{
 				curKey = curKey.Replace("\\" + curKey.Split(new char[]
 				{
@@ -443,7 +443,7 @@ namespace WeltaVex
 			if (keyName.Contains("LT"))
 			{
 				string subKey = strUser + "\\" + keyName + "\\FixedProfile\\General";
-				if (Vars.IsRepairMode != InstallMode.Install)
+				if (Vars.Mode != InstallMode.Install)
 				{
 					string[] array = new string[0];
 					for (int i = 0; i < array.Length; i++)
@@ -552,7 +552,7 @@ namespace WeltaVex
 						string keyName2 = "Pop6";
 						// The first value is written on uninstall and the other in install and
 						// repair modes, so a rerun always leaves exactly one of them.
-						if (Vars.IsRepairMode == InstallMode.UnInstall)
+						if (Vars.Mode == InstallMode.UnInstall)
 						{
 							RFunct.WriteValue(Registry.Users, subKey3, keyName2, "ACADLT pop6");
 						}
@@ -693,7 +693,7 @@ namespace WeltaVex
 				if (keyName.Contains("LT"))
 				{
 					string subKey = keyName + "\\FixedProfile\\General";
-					if (Vars.IsRepairMode != InstallMode.Install)
+					if (Vars.Mode != InstallMode.Install)
 					{
 						string[] array2 = new string[0];
 						for (int i = 0; i < array2.Length; i++)
@@ -771,13 +771,13 @@ namespace WeltaVex
 							text8 = "Support";
 							string subKey3 = keyName + "\\Profiles\\" + text2 + "\\Menus";
 							string keyName2 = "Pop6";
-							if (Vars.IsRepairMode == InstallMode.UnInstall)
+							if (Vars.Mode == InstallMode.UnInstall)
 							{
 								RFunct.WriteValue(Registry.CurrentUser, subKey3, keyName2, "ACADLT pop6");
 							}
 							else
 							{
-								// Writes the add-on menu into Pop6 unless Vars.IsRepairMode is
+								// Writes the add-on menu into Pop6 unless Vars.Mode is
 								// UnInstall.
 								RFunct.WriteValue(Registry.CurrentUser, subKey3, keyName2, "VVSDLT POP16");
 							}

@@ -13,7 +13,7 @@ namespace WeltaVex
     {
         // LogBL writes beside the executable while this is still empty.
         public static string pslpath = string.Empty;
-        public static InstallMode IsRepairMode = InstallMode.Install;
+        public static InstallMode Mode = InstallMode.Install;
         public static bool Is64BitOperatingSystem = Environment.Is64BitOperatingSystem;
         // Message caption, and the text by which the add-on's old search-path entries are dropped.
         public static string brandcaption = "WeltaVex";

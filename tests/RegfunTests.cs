@@ -25,7 +25,7 @@ namespace WeltaVex.Tests
             Directory.CreateDirectory(roam + "Support");
             Vars.pslpath = Path.Combine(dir, "addon");
             Directory.CreateDirectory(Vars.pslpath);
-            Vars.IsRepairMode = InstallMode.Install;
+            Vars.Mode = InstallMode.Install;
             Vars.acadList.Clear();
         }
 
@@ -41,7 +41,7 @@ namespace WeltaVex.Tests
                 }
             }
             Vars.pslpath = string.Empty;
-            Vars.IsRepairMode = InstallMode.Install;
+            Vars.Mode = InstallMode.Install;
             try { Directory.Delete(dir, true); } catch { }
         }
 
@@ -143,7 +143,7 @@ namespace WeltaVex.Tests
             string key = ProductKey("Software\\" + id + "\\AutoCAD LT\\R24\\ACADLT-5001:409");
             RFunct.WriteValue(Registry.CurrentUser, key + "\\Profiles\\Default\\Menus", "Pop6", "VVSDLT POP16");
             WriteMenu("Support", "menu");
-            Vars.IsRepairMode = InstallMode.UnInstall;
+            Vars.Mode = InstallMode.UnInstall;
 
             new Regfun().doUnInstall(location, key);
 
@@ -180,7 +180,7 @@ namespace WeltaVex.Tests
             RFunct.WriteValue(Registry.LocalMachine, key, "ProductName", "AutoCAD LT 2024");
             RFunct.WriteValue(Registry.LocalMachine, key, "Location", "/opt/acad");
             File.WriteAllText(Path.Combine(dir, "IxdeRoVVS.in"), "/opt/acad$AutoCAD LT 2024$" + key + "\n");
-            Vars.IsRepairMode = InstallMode.Repair;
+            Vars.Mode = InstallMode.Repair;
             Vars.RepairPath = dir;
 
             new Regfun().DoReg();

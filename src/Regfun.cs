@@ -111,8 +111,8 @@ namespace WeltaVex
 				{
 					using (StreamReader streamReader = new StreamReader(fileInfo.FullName))
 					{
-						string text;
-						while ((text = streamReader.ReadLine()) != null)
+						string line;
+						while ((line = streamReader.ReadLine()) != null)
 						{
 							try
 							{
@@ -120,18 +120,9 @@ namespace WeltaVex
 								// field 2 gives "SOFTWARE\X\Y". A line with fewer than three
 								// fields throws IndexOutOfRangeException, which shows the message
 								// and ends the process.
-								Vars.ProductToRepair = text.Trim().Split(new char[]
-								{
-									'$'
-								})[1];
-								Vars.RepairRegKey = text.Trim().Split(new char[]
-								{
-									'$'
-								})[2];
-								this.doAutoCAD(text.Trim().Split(new char[]
-								{
-									'$'
-								})[2]);
+								Vars.ProductToRepair = line.Trim().Split('$')[1];
+								Vars.RepairRegKey = line.Trim().Split('$')[2];
+								this.doAutoCAD(line.Trim().Split('$')[2]);
 							}
 							catch (Exception ex)
 							{
@@ -151,10 +142,8 @@ namespace WeltaVex
 			}
 			else
 			{
-				string[] array = regKeyACAD;
-				for (int i = 0; i < array.Length; i++)
+				foreach (string curKey in regKeyACAD)
 				{
-					string curKey = array[i];
 					this.doAutoCAD(curKey);
 				}
 			}
@@ -187,7 +176,7 @@ namespace WeltaVex
 		/// </summary>
 		public void doInstall(string location, string keyName)
 		{
-			string text = RFunct.ReadValue(Registry.CurrentUser, keyName, "RoamableRootFolder");
+			string roamableRootFolder = RFunct.ReadValue(Registry.CurrentUser, keyName, "RoamableRootFolder");
 			string destFilename;
 			// Keys containing "LT" with R15 through R18 get the LT .cui name, other LT keys the
 			// LT .cuix name. Non-LT keys with R18.0, R18.1, R18.2 or R19.0 get the .cuix name, all
@@ -214,7 +203,7 @@ namespace WeltaVex
 			}
 			// The roamable root value is joined directly to "Support\", so it is expected to end
 			// with a backslash.
-			this.fileCopy(location + "\\UserDataCache\\Support\\" + destFilename, text + "Support\\" + destFilename);
+			this.fileCopy(location + "\\UserDataCache\\Support\\" + destFilename, roamableRootFolder + "Support\\" + destFilename);
 			LogBL.WriteLog("Installing ...");
 			// Profile updates run whether or not the copy succeeded, because fileCopy reports
 			// nothing.
@@ -227,7 +216,7 @@ namespace WeltaVex
 		/// </summary>
 		public void doUnInstall(string location, string keyName)
 		{
-			string text = RFunct.ReadValue(Registry.CurrentUser, keyName, "RoamableRootFolder");
+			string roamableRootFolder = RFunct.ReadValue(Registry.CurrentUser, keyName, "RoamableRootFolder");
 			LogBL.WriteLog("UnInstalling ...");
 			Regfun.doAllprofiles(keyName);
 		}
@@ -241,54 +230,51 @@ namespace WeltaVex
 		{
 			if (Vars.Mode == InstallMode.Repair)
 			{
-				curKey = curKey.Replace("\\" + curKey.Split(new char[]
-				{
-					'\\'
-				}).LastOrDefault<string>(), string.Empty);
+				curKey = curKey.Replace("\\" + curKey.Split('\\').LastOrDefault(), string.Empty);
 			}
 			// Null when the HKLM key is missing or unreadable, in which case nothing is added.
-			string[] array = RFunct.ReadSubKeys(Registry.LocalMachine, curKey);
-			if(array != null)
+			string[] productKeys = RFunct.ReadSubKeys(Registry.LocalMachine, curKey);
+			if(productKeys != null)
 			{
-				foreach (string text in array)
+				foreach (string productKey in productKeys)
 				{
-					string[] array2 = new string[4];
-					string subKey = curKey + "\\" + text;
-					string text2;
-					string text3;
+					string[] entry = new string[4];
+					string subKey = curKey + "\\" + productKey;
+					string productName;
+					string location;
 					// For keys whose lowercase path contains the tested marker, both values come
 					// from CurDir: the name is its last folder, so "C:\Apps\Foo 2020" gives "Foo
 					// 2020" and the location is the full path.
 					if (!subKey.ToLower().Contains("progecad"))
 					{
-						text2 = RFunct.ReadValue(Registry.LocalMachine, subKey, "ProductName");
-						text3 = RFunct.ReadValue(Registry.LocalMachine, subKey, "Location");
+						productName = RFunct.ReadValue(Registry.LocalMachine, subKey, "ProductName");
+						location = RFunct.ReadValue(Registry.LocalMachine, subKey, "Location");
 					}
 					else
 					{
-						text2 = RFunct.ReadValue(Registry.LocalMachine, subKey, "CurDir");
-						if (text2 != null)
+						productName = RFunct.ReadValue(Registry.LocalMachine, subKey, "CurDir");
+						if (productName != null)
 						{
-							text2 = new DirectoryInfo(text2).Name;
+							productName = new DirectoryInfo(productName).Name;
 						}
-						text3 = RFunct.ReadValue(Registry.LocalMachine, subKey, "CurDir");
+						location = RFunct.ReadValue(Registry.LocalMachine, subKey, "CurDir");
 					}
 					// An entry is recorded only when both name and location were read; its layout
 					// is [0] name, [1] trimmed location, [2] full HKLM subkey, and slot 3 stays
 					// null.
-					if (subKey != null && text2 != null && text3 != null)
+					if (subKey != null && productName != null && location != null)
 					{
-						array2[0] = text2;
+						entry[0] = productName;
 						if (subKey.Contains("Wow6432Node"))
 						{
-							array2[1] = text3.Trim();
+							entry[1] = location.Trim();
 						}
 						else
 						{
-							array2[1] = text3.Trim();
+							entry[1] = location.Trim();
 						}
-						array2[2] = subKey;
-						Vars.acadList.Add(array2);
+						entry[2] = subKey;
+						Vars.acadList.Add(entry);
 					}
 				}
 			}

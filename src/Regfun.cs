@@ -368,10 +368,10 @@ namespace WeltaVex
 			{
 				Regfun.doAllprofilesAdmin(keyName);
 			}
-			ArrayList arrayList = new ArrayList();
-			if (arrayList.Count > 0)
+			ArrayList userNames = new ArrayList();
+			if (userNames.Count > 0)
 			{
-				foreach (string text in arrayList)
+				foreach (string userName in userNames)
 				{
 					try
 					{
@@ -379,42 +379,42 @@ namespace WeltaVex
 						// user's name and dropping "Desktop". For example, "C:\Users\me\Desktop"
 						// with user "bob" gives "C:\Users\bob\ntuser.dat", mounted under the
 						// subkey "bob".
-						Regfun.RegLoadKey(Regfun.HKEY_USERS, text, Environment.GetFolderPath(Environment.SpecialFolder.Desktop).Replace(Environment.UserName, text).Replace("Desktop", "") + "ntuser.dat");
+						Regfun.RegLoadKey(Regfun.HKEY_USERS, userName, Environment.GetFolderPath(Environment.SpecialFolder.Desktop).Replace(Environment.UserName, userName).Replace("Desktop", "") + "ntuser.dat");
 					}
 					catch (Exception ex)
 					{
 						MessageBox.Show(ex.Message, Vars.brandcaption, MessageBoxButtons.OK);
-						Regfun.RegUnLoadKey(Regfun.HKEY_USERS, text);
+						Regfun.RegUnLoadKey(Regfun.HKEY_USERS, userName);
 					}
-					string[] array = RFunct.ReadSubKeys(Registry.Users, string.Concat(new string[]
+					string[] profileNames = RFunct.ReadSubKeys(Registry.Users, string.Concat(new string[]
 					{
-						text,
+						userName,
 						"\\",
 						keyName,
 						"\\Profiles"
 					}));
 					// Keys without Wow6432Node are read as given; redirected keys are read again
 					// without that segment, because user hives hold the plain path.
-					if (!keyName.Contains("Wow6432Node") && array != null)
+					if (!keyName.Contains("Wow6432Node") && profileNames != null)
 					{
-						Regfun.doAllprofilesLocalUsers(array, text, keyName);
+						Regfun.doAllprofilesLocalUsers(profileNames, userName, keyName);
 					}
 					if (keyName.Contains("Wow6432Node"))
 					{
-						string[] array2 = RFunct.ReadSubKeys(Registry.Users, string.Concat(new string[]
+						string[] plainProfileNames = RFunct.ReadSubKeys(Registry.Users, string.Concat(new string[]
 						{
-							text,
+							userName,
 							"\\",
 							keyName.Replace("Wow6432Node\\", ""),
 							"\\Profiles"
 						}));
-						if (array2 != null)
+						if (plainProfileNames != null)
 						{
-							Regfun.doAllprofilesLocalUsers(array2, text, keyName.Replace("Wow6432Node\\", ""));
+							Regfun.doAllprofilesLocalUsers(plainProfileNames, userName, keyName.Replace("Wow6432Node\\", ""));
 						}
 					}
 					// Unmounts the hive after its profiles are processed so the file is released.
-					Regfun.RegUnLoadKey(Regfun.HKEY_USERS, text);
+					Regfun.RegUnLoadKey(Regfun.HKEY_USERS, userName);
 				}
 			}
 		}
@@ -443,14 +443,14 @@ namespace WeltaVex
 			}
 			for (int j = 0; j < list.Length; j++)
 			{
-				string text2 = list[j];
+				string profileName = list[j];
 				string subKey2 = string.Concat(new string[]
 				{
 					strUser,
 					"\\",
 					keyName,
 					"\\Profiles\\",
-					text2,
+					profileName,
 					"\\General"
 				});
 				// Marker keys keep their paths under Config in five values, each rebuilt
@@ -463,7 +463,7 @@ namespace WeltaVex
 						"\\",
 						keyName,
 						"\\Profiles\\",
-						text2,
+						profileName,
 						"\\Config"
 					});
 					text = RFunct.ReadValue(Registry.Users, subKey2, "TEMPLATESPATH");
@@ -478,13 +478,12 @@ namespace WeltaVex
 					string[] array3 = array2;
 					for (int k = 0; k < array3.Length; k++)
 					{
-						string text3 = array3[k];
-						string text4 = text3;
+						string valueName = array3[k];
 						try
 						{
 							// A missing value makes ReadValue return null, so Split throws and the
 							// empty catch skips just that value.
-							string text5 = RFunct.ReadValue(Registry.Users, subKey2, text4);
+							string text5 = RFunct.ReadValue(Registry.Users, subKey2, valueName);
 							string[] array4 = text5.Split(new char[]
 							{
 								';'
@@ -507,7 +506,7 @@ namespace WeltaVex
 							{
 								text6 = text6.Substring(1);
 							}
-							RFunct.WriteValue(Registry.Users, subKey2, text4, text6);
+							RFunct.WriteValue(Registry.Users, subKey2, valueName, text6);
 							LogBL.WriteLog(string.Concat(new object[]
 							{
 								"doAllprofilesLocalUsers writing registry ",
@@ -515,7 +514,7 @@ namespace WeltaVex
 								" ",
 								subKey2,
 								" ",
-								text4,
+								valueName,
 								" ",
 								text6
 							}));
@@ -530,11 +529,11 @@ namespace WeltaVex
 					// LT keys keep search paths in the Support value and also get their Menus\Pop6
 					// entry set; other keys use the ACAD value.
 					text = RFunct.ReadValue(Registry.Users, subKey2, "TemplatePath");
-					string text8;
+					string searchPathName;
 					if (keyName.Contains("LT"))
 					{
-						text8 = "Support";
-						string subKey3 = strUser + "\\" + keyName + "\\Profiles\\" + text2 + "\\Menus";
+						searchPathName = "Support";
+						string subKey3 = strUser + "\\" + keyName + "\\Profiles\\" + profileName + "\\Menus";
 						string keyName2 = "Pop6";
 						// The first value is written on uninstall and the other in install and
 						// repair modes, so a rerun always leaves exactly one of them.
@@ -549,11 +548,11 @@ namespace WeltaVex
 					}
 					else
 					{
-						text8 = "ACAD";
+						searchPathName = "ACAD";
 					}
 					try
 					{
-						string text9 = RFunct.ReadValue(Registry.Users, subKey2, text8);
+						string text9 = RFunct.ReadValue(Registry.Users, subKey2, searchPathName);
 						string[] array6 = text9.Split(new char[]
 						{
 							';'
@@ -587,7 +586,7 @@ namespace WeltaVex
 						{
 							text10 = text10.Substring(1);
 						}
-						RFunct.WriteValue(Registry.Users, subKey2, text8, text10);
+						RFunct.WriteValue(Registry.Users, subKey2, searchPathName, text10);
 						LogBL.WriteLog(string.Concat(new object[]
 						{
 							"doAllprofilesLocalUsers writing registry ",
@@ -595,7 +594,7 @@ namespace WeltaVex
 							" ",
 							subKey2,
 							" ",
-							text8,
+							searchPathName,
 							" ",
 							text10
 						}));
@@ -609,7 +608,7 @@ namespace WeltaVex
 					// and the add-on path is always put first.
 					if (keyName.ToLower().Contains("r19.1"))
 					{
-						subKey2 = strUser + "\\" + keyName + "\\Profiles\\" + text2 + "\\Variables";
+						subKey2 = strUser + "\\" + keyName + "\\Profiles\\" + profileName + "\\Variables";
 						try
 						{
 							string text13 = RFunct.ReadValue(Registry.Users, subKey2, "TRUSTEDPATHS");
@@ -651,7 +650,7 @@ namespace WeltaVex
 									" ",
 									subKey2,
 									" ",
-									text8,
+									searchPathName,
 									" ",
 									text14
 								}));
@@ -672,8 +671,8 @@ namespace WeltaVex
 		/// </summary>
 		private static void doAllprofilesAdmin(string keyName)
 		{
-			string[] array = RFunct.ReadSubKeys(Registry.CurrentUser, keyName + "\\Profiles");
-			if (array != null)
+			string[] profileNames = RFunct.ReadSubKeys(Registry.CurrentUser, keyName + "\\Profiles");
+			if (profileNames != null)
 			{
 				string text = string.Empty;
 				if (keyName.Contains("LT"))
@@ -691,16 +690,15 @@ namespace WeltaVex
 						}
 					}
 				}
-				string[] array3 = array;
-				for (int j = 0; j < array3.Length; j++)
+				for (int j = 0; j < profileNames.Length; j++)
 				{
-					string text2 = array3[j];
+					string profileName = profileNames[j];
 					// Each profile name gives keyName\Profiles\<name>\General, or \Config for
 					// marker keys.
-					string subKey2 = keyName + "\\Profiles\\" + text2 + "\\General";
+					string subKey2 = keyName + "\\Profiles\\" + profileName + "\\General";
 					if (keyName.ToLower().Contains("progecad"))
 					{
-						subKey2 = keyName + "\\Profiles\\" + text2 + "\\Config";
+						subKey2 = keyName + "\\Profiles\\" + profileName + "\\Config";
 						text = RFunct.ReadValue(Registry.CurrentUser, subKey2, "TEMPLATESPATH");
 						string[] array4 = new string[]
 						{
@@ -713,13 +711,12 @@ namespace WeltaVex
 						string[] array5 = array4;
 						for (int k = 0; k < array5.Length; k++)
 						{
-							string text3 = array5[k];
-							string text4 = text3;
+							string valueName = array5[k];
 							try
 							{
 								// Any failure on one of the five values is swallowed, so the
 								// others are still processed.
-								string text5 = RFunct.ReadValue(Registry.CurrentUser, subKey2, text4);
+								string text5 = RFunct.ReadValue(Registry.CurrentUser, subKey2, valueName);
 								string[] array6 = text5.Split(new char[]
 								{
 									';'
@@ -739,8 +736,8 @@ namespace WeltaVex
 								{
 									text6 = text6.Substring(1);
 								}
-								RFunct.WriteValue(Registry.CurrentUser, subKey2, text4, text6);
-								LogBL.WriteLog("doAllprofilesAdmin writing registry " + Registry.CurrentUser.ToString() + " " + subKey2 + " " + text4 + " " + text6);
+								RFunct.WriteValue(Registry.CurrentUser, subKey2, valueName, text6);
+								LogBL.WriteLog("doAllprofilesAdmin writing registry " + Registry.CurrentUser.ToString() + " " + subKey2 + " " + valueName + " " + text6);
 							}
 							catch
 							{
@@ -751,11 +748,11 @@ namespace WeltaVex
 					{
 						// The template path read here is never used when values are written.
 						text = RFunct.ReadValue(Registry.CurrentUser, subKey2, "TemplatePath");
-						string text8;
+						string searchPathName;
 						if (keyName.Contains("LT"))
 						{
-							text8 = "Support";
-							string subKey3 = keyName + "\\Profiles\\" + text2 + "\\Menus";
+							searchPathName = "Support";
+							string subKey3 = keyName + "\\Profiles\\" + profileName + "\\Menus";
 							string keyName2 = "Pop6";
 							if (Vars.Mode == InstallMode.UnInstall)
 							{
@@ -770,11 +767,11 @@ namespace WeltaVex
 						}
 						else
 						{
-							text8 = "ACAD";
+							searchPathName = "ACAD";
 						}
 						try
 						{
-							string text9 = RFunct.ReadValue(Registry.CurrentUser, subKey2, text8);
+							string text9 = RFunct.ReadValue(Registry.CurrentUser, subKey2, searchPathName);
 							string[] array8 = text9.Split(new char[]
 							{
 								';'
@@ -804,15 +801,15 @@ namespace WeltaVex
 							{
 								text10 = text10.Substring(1);
 							}
-							RFunct.WriteValue(Registry.CurrentUser, subKey2, text8, text10);
-							LogBL.WriteLog("doAllprofilesAdmin writing registry " + Registry.CurrentUser.ToString() + " " + subKey2 + " " + text8 + " " + text10);
+							RFunct.WriteValue(Registry.CurrentUser, subKey2, searchPathName, text10);
+							LogBL.WriteLog("doAllprofilesAdmin writing registry " + Registry.CurrentUser.ToString() + " " + subKey2 + " " + searchPathName + " " + text10);
 						}
 						catch
 						{
 						}
 						if (keyName.ToLower().Contains("r19.1"))
 						{
-							subKey2 = keyName + "\\Profiles\\" + text2 + "\\Variables";
+							subKey2 = keyName + "\\Profiles\\" + profileName + "\\Variables";
 							try
 							{
 								string text13 = RFunct.ReadValue(Registry.CurrentUser, subKey2, "TRUSTEDPATHS");
@@ -849,7 +846,7 @@ namespace WeltaVex
 										text14 = text14.Substring(1);
 									}
 									RFunct.WriteValue(Registry.CurrentUser, subKey2, "TRUSTEDPATHS", text14);
-									LogBL.WriteLog("doAllprofilesAdmin writing registry TRUSTEDPATHS" + Registry.CurrentUser.ToString() + " " + subKey2 + " " + text8 + " " + text14);
+									LogBL.WriteLog("doAllprofilesAdmin writing registry TRUSTEDPATHS" + Registry.CurrentUser.ToString() + " " + subKey2 + " " + searchPathName + " " + text14);
 								}
 							}
 							catch

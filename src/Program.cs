@@ -172,10 +172,10 @@ namespace WeltaVex
                 // acadlt.exe in the folder read from the .in file.
                 oInfo.UseShellExecute = false;
 
-                string[] aa = Environment.GetCommandLineArgs();
+                string[] commandLineArgs = Environment.GetCommandLineArgs();
                 // Element 0 is the program path, so any extra argument sends the launch through
                 // Module1.CallMain instead of Process.Start.
-                if (aa.Length > 1)
+                if (commandLineArgs.Length > 1)
                 {
                     Module1.CallMain(oInfo.FileName, oInfo.Arguments);
                 }

@@ -19,10 +19,6 @@ namespace WeltaVex
 	using System.Runtime.InteropServices;
 	using System.Windows.Forms;
 
-	using WeltaVex;
-
-
-
 	public class Regfun
 	{
 		/// <summary>
